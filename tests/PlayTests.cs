@@ -72,8 +72,10 @@ public class PlayTests
 		Assert.InRange(held, 2.5f, 3.1f);
 		Assert.InRange(tapped, 0.3f, 0.8f);
 
+		Game.Do("touch 1", "frames 1", "touch 0", "frames 60");
+		Assert.Equal(3, Game.Output.ToString().Split("sound: soundJump").Length - 1);
 		Game.Do("key Escape", "hold Jump", "frames 30");
-		Assert.Equal(2, Game.Output.ToString().Split("sound: soundJump").Length - 1);
+		Assert.Equal(3, Game.Output.ToString().Split("sound: soundJump").Length - 1);
 		Assert.Equal(ground, Player.transform.position.y);
 	}
 

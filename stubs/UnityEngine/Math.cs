@@ -49,8 +49,6 @@ namespace UnityEngine
 			float m = magnitude;
 			this = m > 1e-5f ? this * (1 / m) : zero;
 		}
-
-		public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
 	}
 
 	/// <summary>
