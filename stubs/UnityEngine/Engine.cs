@@ -51,13 +51,7 @@ namespace UnityEngine
 				b.started = true;
 				Call(b, "Start");
 			}
-			foreach (Behaviour b in Live<Behaviour>())
-			{
-				if (b.started && b.gameObject.inPlay)
-				{
-					Call(b, "Update");
-				}
-			}
+			CallStarted("Update");
 			CheckTriggers();
 			if (GUI.click != null || GUI.typed != null)
 			{
@@ -74,11 +68,19 @@ namespace UnityEngine
 		private static void OnGUI()
 		{
 			GUI.drawn.Clear();
+			CallStarted("OnGUI");
+		}
+
+		/// <summary>
+		/// Calls the method on every started behaviour that is in play.
+		/// </summary>
+		private static void CallStarted(string method)
+		{
 			foreach (Behaviour b in Live<Behaviour>())
 			{
 				if (b.started && b.gameObject.inPlay)
 				{
-					Call(b, "OnGUI");
+					Call(b, method);
 				}
 			}
 		}
