@@ -64,6 +64,9 @@ public static class Game
 		return Do("frames 60");
 	}
 
+	public static Track Track => Find<Track>("Track");
+	public static TrackGenerator Generator => Find<TrackGenerator>("Track");
+
 	public static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
 
 	public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);

@@ -87,7 +87,7 @@ public class MenuTests
 		Game.Start();
 		Game.Play();
 		Assert.Contains("[Restart]  [Menu]", Game.RunToGameOver());
-		int score = Game.Find<Track>("Track").Score;
+		int score = Game.Track.Score;
 		Assert.Contains("{Abcdefghijklmnop}", Game.Do("type Abcdefghijklmnopqrst"));
 		Game.Do(command);
 		Assert.StartsWith(next, Game.Do("frames 1"));
@@ -101,12 +101,12 @@ public class MenuTests
 		Game.Start();
 		Game.Play(120);
 		Assert.Contains("Game Paused", Game.Do("key Escape"));
-		int score = Game.Find<Track>("Track").Score;
+		int score = Game.Track.Score;
 		Game.Do("frames 30");
-		Assert.Equal(score, Game.Find<Track>("Track").Score);
+		Assert.Equal(score, Game.Track.Score);
 		Assert.DoesNotContain("Game Paused", Game.Do("key Escape"));
 		Game.Do("frames 30");
-		Assert.True(Game.Find<Track>("Track").Score > score);
+		Assert.True(Game.Track.Score > score);
 		Game.Do("pause");
 		Assert.Contains("Game Paused", Game.Do("frames 1"));
 		Assert.DoesNotContain("Game Paused", Game.Do("click Resume"));
@@ -154,7 +154,7 @@ public class MenuTests
 		Assert.Equal("ann", GameSettings.PlayerName);
 		Game.RunToGameOver();
 		Game.Do("click Menu");
-		int score = Game.Find<Track>("Track").Score;
+		int score = Game.Track.Score;
 		Assert.Contains("page call: kongregate.stats.submit(\"Score\", " + score + ")", Game.Output.ToString());
 		Game.Do("send Kongregate OnKongregateUserSignedIn 8|bea|tok2");
 		Assert.Equal("bea", Game.Find<Kongregate>("Kongregate").userName);

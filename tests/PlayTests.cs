@@ -8,8 +8,6 @@ using Xunit;
 public class PlayTests
 {
 	private static Player Player => Game.Find<Player>("Player");
-	private static Track Track => Game.Find<Track>("Track");
-	private static TrackGenerator Generator => Game.Find<TrackGenerator>("Track");
 	private static string State => Game.Get<object>(Player, "state").ToString();
 	private static float Speed => Game.Get<float>(Player, "speed");
 
@@ -18,8 +16,8 @@ public class PlayTests
 	/// </summary>
 	private static Item Place(ItemType type, float pitch = -1.2f)
 	{
-		Game.Call(Generator, "AddItem", type, Player.transform.position.x);
-		Item item = Game.Get<Item[]>(Generator, "items")[Game.Get<int>(Generator, "itemCount") - 1];
+		Game.Call(Game.Generator, "AddItem", type, Player.transform.position.x);
+		Item item = Game.Get<Item[]>(Game.Generator, "items")[Game.Get<int>(Game.Generator, "itemCount") - 1];
 		item.Pitch = pitch - Item.GlobalPitch;
 		return item;
 	}
@@ -30,16 +28,16 @@ public class PlayTests
 		Game.Start();
 		Assert.Equal("0  100", Game.Play());
 		Game.Do("frames 300");
-		int score = Track.Score;
+		int score = Game.Track.Score;
 		Assert.True(score > 0);
 		Assert.True(int.Parse(Game.Do("frames 30").Split("  ")[0]) > score);
 		foreach (string wheelPart in new[] { "Track", "Border", "SpokesL", "SpokesR" })
 		{
 			Assert.NotEqual(0, GameObject.Find(wheelPart).transform.rotation.x);
 		}
-		Vector3[] vertices = Track.GetComponent<MeshFilter>().sharedMesh.vertices;
+		Vector3[] vertices = Game.Track.GetComponent<MeshFilter>().sharedMesh.vertices;
 		Assert.Contains(Enumerable.Range(0, 50), s => vertices[s * 4 + 1].x < 0);
-		Assert.True(Game.Get<int>(Generator, "itemCount") > 0);
+		Assert.True(Game.Get<int>(Game.Generator, "itemCount") > 0);
 		Assert.True(Game.Find<AudioSource>("InGameMusic").isPlaying);
 		Assert.False(Game.Find<AudioSource>("OutGameMusic").isPlaying);
 	}
@@ -106,7 +104,7 @@ public class PlayTests
 			Assert.True(item.Model.transform.localScale.x < 1);
 		}
 		Assert.Equal(3, Game.Output.ToString().Split("sound: soundHit").Length - 1);
-		Assert.Single(Game.Get<Item[]>(Generator, "items").Where(i => i != null && i.Type == ItemType.HayBox).SelectMany(i => i.GetComponentsInChildren<ParticleEmitter>()));
+		Assert.Single(Game.Get<Item[]>(Game.Generator, "items").Where(i => i != null && i.Type == ItemType.HayBox).SelectMany(i => i.GetComponentsInChildren<ParticleEmitter>()));
 
 		Place(ItemType.SpeedUp);
 		Game.Do("frames 10");
@@ -116,8 +114,8 @@ public class PlayTests
 		Assert.True(Speed > Player.maxSpeed);
 		Assert.True(Player.reactor.GetComponent<ParticleEmitter>().emit);
 		Assert.Contains("sound: soundEngineStart\nsound: soundSpeedUp\naudio SoundReactor: play", Game.Output.ToString().Replace("\r", ""));
-		Game.Set(Track, "pitch", 0f);
-		Vector3[] positions = Game.Get<Vector3[]>(Track, "positions");
+		Game.Set(Game.Track, "pitch", 0f);
+		Vector3[] positions = Game.Get<Vector3[]>(Game.Track, "positions");
 		positions[5].x = -1;
 		Game.Do("frames 1");
 		Assert.Equal("RocketRun", State);
@@ -166,9 +164,9 @@ public class PlayTests
 		Game.Do("frames 1");
 		Assert.False(near.IsAlive);
 		Assert.False(near.GetComponentsInChildren<Item>().Any());
-		int count = Game.Get<int>(Generator, "itemCount");
-		Generator.Next();
-		Assert.Equal(count - 1, Game.Get<int>(Generator, "itemCount"));
+		int count = Game.Get<int>(Game.Generator, "itemCount");
+		Game.Generator.Next();
+		Assert.Equal(count - 1, Game.Get<int>(Game.Generator, "itemCount"));
 	}
 
 	[Fact]

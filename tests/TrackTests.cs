@@ -9,8 +9,6 @@ using Xunit;
 /// </summary>
 public class TrackTests
 {
-	private static Track Track => Game.Find<Track>("Track");
-	private static TrackGenerator Generator => Game.Find<TrackGenerator>("Track");
 	private const float SegmentArc = 360f / 440f;
 
 	/// <summary>
@@ -25,9 +23,9 @@ public class TrackTests
 		int length = 0;
 		for (int s = 0; s < segments; s++)
 		{
-			bool solid = Generator.Next();
-			Item[] items = Game.Get<Item[]>(Generator, "items");
-			for (int i = 0; i < Game.Get<int>(Generator, "itemCount"); i++)
+			bool solid = Game.Generator.Next();
+			Item[] items = Game.Get<Item[]>(Game.Generator, "items");
+			for (int i = 0; i < Game.Get<int>(Game.Generator, "itemCount"); i++)
 			{
 				placed.Add((s, items[i].Type, solid));
 				items[i].IsAlive = false;
@@ -51,8 +49,8 @@ public class TrackTests
 	{
 		Game.Start();
 		Game.Do("frames 1");
-		Game.Set(Generator, "incomingRocketBatchStart", int.MaxValue);
-		Generator.SetDifficulty(level);
+		Game.Set(Game.Generator, "incomingRocketBatchStart", int.MaxValue);
+		Game.Generator.SetDifficulty(level);
 		var (solids, holes, items) = Generate(4000);
 		Assert.Equal(Enumerable.Range(1, maxHole), holes.Distinct().OrderBy(n => n));
 		Assert.Equal(Enumerable.Range(minSolid, maxSolid - minSolid + 1), solids.Distinct().OrderBy(n => n));
@@ -80,12 +78,12 @@ public class TrackTests
 	{
 		Game.Start();
 		Game.Do("frames 1");
-		Generator.SetDifficulty(3);
-		Game.Set(Generator, "minSolidLength", 99);
-		Generator.SetDifficulty(3);
-		Assert.Equal(99, Game.Get<int>(Generator, "minSolidLength"));
-		Generator.SetDifficulty(4);
-		Assert.Equal(4, Game.Get<int>(Generator, "minSolidLength"));
+		Game.Generator.SetDifficulty(3);
+		Game.Set(Game.Generator, "minSolidLength", 99);
+		Game.Generator.SetDifficulty(3);
+		Assert.Equal(99, Game.Get<int>(Game.Generator, "minSolidLength"));
+		Game.Generator.SetDifficulty(4);
+		Assert.Equal(4, Game.Get<int>(Game.Generator, "minSolidLength"));
 	}
 
 	[Fact]
@@ -93,13 +91,13 @@ public class TrackTests
 	{
 		Game.Start();
 		Game.Do("frames 1");
-		Track.Advance(SegmentArc * 149.5f);
-		Assert.Equal(149, Track.Score);
-		Assert.Equal(0, Game.Get<int>(Generator, "lastDifficulty"));
-		Track.Advance(SegmentArc);
-		Assert.Equal(1, Game.Get<int>(Generator, "lastDifficulty"));
-		Track.Advance(SegmentArc * 150);
-		Assert.Equal(2, Game.Get<int>(Generator, "lastDifficulty"));
+		Game.Track.Advance(SegmentArc * 149.5f);
+		Assert.Equal(149, Game.Track.Score);
+		Assert.Equal(0, Game.Get<int>(Game.Generator, "lastDifficulty"));
+		Game.Track.Advance(SegmentArc);
+		Assert.Equal(1, Game.Get<int>(Game.Generator, "lastDifficulty"));
+		Game.Track.Advance(SegmentArc * 150);
+		Assert.Equal(2, Game.Get<int>(Game.Generator, "lastDifficulty"));
 	}
 
 	[Fact]
@@ -107,14 +105,14 @@ public class TrackTests
 	{
 		Game.Start();
 		Game.Do("frames 1");
-		Vector3[] positions = Game.Get<Vector3[]>(Track, "positions");
+		Vector3[] positions = Game.Get<Vector3[]>(Game.Track, "positions");
 		positions[1 * 4 + 1].x = -1;
-		Game.Set(Track, "pitch", 0.5f * SegmentArc);
-		Assert.True(Track.OnHole());
-		Game.Set(Track, "pitch", 0.8f * SegmentArc);
-		Assert.False(Track.OnHole());
+		Game.Set(Game.Track, "pitch", 0.5f * SegmentArc);
+		Assert.True(Game.Track.OnHole());
+		Game.Set(Game.Track, "pitch", 0.8f * SegmentArc);
+		Assert.False(Game.Track.OnHole());
 		positions[2 * 4 + 1].x = -1;
-		Assert.True(Track.OnHole());
+		Assert.True(Game.Track.OnHole());
 	}
 
 	[Fact]
@@ -122,9 +120,9 @@ public class TrackTests
 	{
 		Game.Start();
 		Game.Do("frames 1");
-		Assert.True(Track.HasEnoughSpaceToLand(8));
-		Game.Get<Vector3[]>(Track, "positions")[2 * 4 + 1].x = -1;
-		Assert.True(Track.HasEnoughSpaceToLand(2));
-		Assert.False(Track.HasEnoughSpaceToLand(3));
+		Assert.True(Game.Track.HasEnoughSpaceToLand(8));
+		Game.Get<Vector3[]>(Game.Track, "positions")[2 * 4 + 1].x = -1;
+		Assert.True(Game.Track.HasEnoughSpaceToLand(2));
+		Assert.False(Game.Track.HasEnoughSpaceToLand(3));
 	}
 }
