@@ -242,7 +242,7 @@ public class Player : MonoBehaviour {
 				speed = 0.0f;
 				jumpDY -= 67.5f*dt;
 				posHamster.y += jumpDY * dt; 
-				posHamster.z -= 1; 
+				posHamster.z -= 60*dt; 
 				yaw += 270*dt;
 				pitch += 90*dt;
 				// An explosion ends the run after falling 15 below ground or flying 150 above it.

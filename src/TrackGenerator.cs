@@ -466,16 +466,14 @@ public class TrackGenerator : MonoBehaviour
 				result = lastItemX + 6.0f;
 				// Shift it to be within [-11.5, 11.5], loop left discontinuity
 				if (result > 11.5f) {
-					// This shifts by 11.5 rather than the full width of 23, so for example a last
-					// item at 8 gives 14 and then 2.5, only 5.5 units away.
-					result -= 11.5f;
+					result -= 23.0f;
 				}
 			} else {
 				// Clamp it to be 6 units from the last item
 				result = lastItemX - 6.0f;
 				// Shift it to be within [-11.5, 11.5], loop right discontinuity
 				if (result < -11.5f) {
-					result += 11.5f;
+					result += 23.0f;
 				}
 			}
 		}

@@ -24,8 +24,9 @@ public class WheelSpokes : MonoBehaviour
 	// Generate the mesh for the sprocket hoop
 	void Awake()
 	{
-		int spokeSegmentCount = segmentCount * 2;
-		// With the defaults each spoke has 6 vertex pairs, giving 72 vertices.
+		int spokeSegmentCount = (segmentCount + 1) * 2;
+		// With the defaults each spoke has 7 vertex pairs, the last a copy of the first at texture x 2
+		// so the closing segment has no seam, giving 84 vertices.
 		int n = spokeSegmentCount * spokeCount;
 		positions = new Vector3[n];
 		normals = new Vector3[n];
@@ -33,7 +34,7 @@ public class WheelSpokes : MonoBehaviour
 
 		int index = 0;
 		// Define a single axle ring
-		for (int i = 0; i < segmentCount; ++i) { // For each hoop segment.
+		for (int i = 0; i <= segmentCount; ++i) { // For each hoop segment.
 			// Find (x, y, z) = (cos(d), 0, 3 sin(d)) used to define an ellipse around the hoop of a certain radius
 			// for each position along the hoop.
 			float delta = (float) i / segmentCount;
@@ -96,8 +97,8 @@ public class WheelSpokes : MonoBehaviour
 			for (int j = 0; j < segmentCount; ++j)
 			{
 				int s = 2 * j;
-				// The last segment links back to the first, closing the tube.
-				int t = 2 * ((j + 1) % segmentCount);
+				// The last segment links to the closing pair, closing the tube.
+				int t = 2 * (j + 1);
 
 				indices[k++] = theSegmentCount+s;
 				indices[k++] = theSegmentCount+t+1;
