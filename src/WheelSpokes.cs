@@ -34,7 +34,7 @@ public class WheelSpokes : MonoBehaviour
 
 		int index = 0;
 		// Define a single axle ring
-		for (int i = 0; i <= segmentCount; ++i) { // For each hoop segment.
+		for (int i = 0; i <= segmentCount; ++i) { // For each hoop position, the first repeated at the end.
 			// Find (x, y, z) = (cos(d), 0, 3 sin(d)) used to define an ellipse around the hoop of a certain radius
 			// for each position along the hoop.
 			float delta = (float) i / segmentCount;
