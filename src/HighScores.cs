@@ -47,8 +47,7 @@ public static class HighScores
     }
 
     /// <summary>
-    /// Restores ten default entries and sorts them; the third entry takes its value from
-    /// nbHighScore, so it moves if that constant changes.
+    /// Restores ten default entries and sorts them.
     /// </summary>
     public static void Reset()
     {
@@ -56,7 +55,7 @@ public static class HighScores
         {
             new NameScorePair("WelnoTra", 2), 
             new NameScorePair("WelnoTra", 5), 
-            new NameScorePair("WelnoTra", nbHighScore), 
+            new NameScorePair("WelnoTra", 10), 
             new NameScorePair("WelnoTra", 40), 
             new NameScorePair("WelnoTra", 50), 
             new NameScorePair("WelnoTra", 60), 

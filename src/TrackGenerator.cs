@@ -505,13 +505,11 @@ public class TrackGenerator : MonoBehaviour
 				maxHoleLength = 4;
 				minHoleLengthRocket = 1;
 				maxHoleLengthRocket = 6;
-				// Several limits are tied to the speed up constants, so changing those constants
-				// also changes these levels.
-				minSolidLength = speedUpSlowDownLength;
+				minSolidLength = 10;
 				maxSolidLength = 13;
 				minSolidLengthRocket = 4;
-				maxSolidLengthRocket = speedUpSlowDownLength;
-				minSpeedDownDist = speedUpSlowDownLength;
+				maxSolidLengthRocket = 10;
+				minSpeedDownDist = 10;
 				maxSpeedDownDist = 14;
 				minDistBetweenSpeedUpDown = 8;
 				speedDownDynamiteProportion = 0.0f;
@@ -525,11 +523,11 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLengthRocket = 1;
 				maxHoleLengthRocket = 6;
 				minSolidLength = 8;
-				maxSolidLength = speedUpChainingSlowDownLength;
+				maxSolidLength = 12;
 				minSolidLengthRocket = 4;
 				maxSolidLengthRocket = 8;
 				minSpeedDownDist = 8;
-				maxSpeedDownDist = speedUpChainingSlowDownLength;
+				maxSpeedDownDist = 12;
 				minDistBetweenSpeedUpDown = 6;
 				speedDownDynamiteProportion = 0.0f;
 				speedDownRollProportion = 0.0f;
@@ -544,7 +542,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLengthRocket = 1;
 				maxHoleLengthRocket = 8;
 				minSolidLength = 7;
-				maxSolidLength = speedUpSlowDownLength;
+				maxSolidLength = 10;
 				minSolidLengthRocket = 3;
 				maxSolidLengthRocket = 7;
 				minSpeedDownDist = 7;
@@ -565,7 +563,7 @@ public class TrackGenerator : MonoBehaviour
 				minSolidLengthRocket = 3;
 				maxSolidLengthRocket = 6;
 				minSpeedDownDist = 6;
-				maxSpeedDownDist = speedUpSlowDownLength;
+				maxSpeedDownDist = 10;
 				minDistBetweenSpeedUpDown = 6;
 				speedDownDynamiteProportion = 0.0f;
 				speedDownRollProportion = 0.15f;
@@ -576,7 +574,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpSlowDownLength;
+				maxHoleLengthRocket = 10;
 				minSolidLength = 4;
 				maxSolidLength = 8;
 				minSolidLengthRocket = 3;
@@ -611,7 +609,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpChainingSlowDownLength;
+				maxHoleLengthRocket = 12;
 				minSolidLength = 3;
 				maxSolidLength = 6;
 				minSolidLengthRocket = 3;
@@ -628,7 +626,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpChainingSlowDownLength;
+				maxHoleLengthRocket = 12;
 				minSolidLength = 2;
 				maxSolidLength = 6;
 				minSolidLengthRocket = 2;
@@ -645,7 +643,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpChainingSlowDownLength;
+				maxHoleLengthRocket = 12;
 				minSolidLength = 2;
 				maxSolidLength = 5;
 				minSolidLengthRocket = 1;
@@ -663,7 +661,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpChainingSlowDownLength;
+				maxHoleLengthRocket = 12;
 				minSolidLength = 2;
 				maxSolidLength = 5;
 				minSolidLengthRocket = 1;
@@ -679,7 +677,7 @@ public class TrackGenerator : MonoBehaviour
 				minHoleLength = 1;
 				maxHoleLength = 6;
 				minHoleLengthRocket = 1;
-				maxHoleLengthRocket = speedUpChainingSlowDownLength;
+				maxHoleLengthRocket = 12;
 				minSolidLength = 2;
 				maxSolidLength = 4;
 				minSolidLengthRocket = 1;
