@@ -208,8 +208,8 @@ public class GUIMenu : MonoBehaviour {
 	/// </summary>
 	private void ComputeBackgroundMatrix()
 	{	
-		float ratiow = ((float)Screen.width)/600f;
-		float ratioh = ((float)Screen.height)/800f;
+		float ratiow = Screen.width/600f;
+		float ratioh = Screen.height/800f;
 		float offsetx = Screen.width * 0.5f;
 		float offsety = Screen.height * 0.5f;
 		float maxScale = Mathf.Max (ratiow, ratioh);
@@ -442,7 +442,7 @@ public class GUIMenu : MonoBehaviour {
 		// Widgets are laid out on a 480x800 grid, scaled by screen height and centred
 		// horizontally. On a 1280x800 screen the scale is 1, the grid is 480 wide, and the offset
 		// is (1280-480)/2 = 400.
-		float ratioh = ((float)Screen.height)/800f;
+		float ratioh = Screen.height/800f;
 		float actualWidth = 480.0f * ratioh;
 		float spaceToComplete = Screen.width - actualWidth;
 		GUI.matrix = Matrix4x4.TRS(new Vector3(0.5f * spaceToComplete, 0, 0),
@@ -705,8 +705,8 @@ public class GUIMenu : MonoBehaviour {
 
 		// The in-game bar scales by width on both axes, so the 480-wide top bar always spans the
 		// full screen width.
-		float ratiow = ((float)Screen.width)/480f;
-		float ratioh = ((float)Screen.height)/800f;
+		float ratiow = Screen.width/480f;
+		float ratioh = Screen.height/800f;
 		float offsetx = 0;
 		float offsety = 0;
 
@@ -730,7 +730,7 @@ public class GUIMenu : MonoBehaviour {
 			GUI.color = new Color(1.0f, 1.0f, 1.0f, alpha);
 			GUI.Label(new Rect(0, 0, Screen.width, Screen.height), "", "background");
 			GUI.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);	
-			float realRatioh = ((float)Screen.height)/800f;
+			float realRatioh = Screen.height/800f;
 			float realWidth = 480.0f * realRatioh;
 			float realSpaceToComplete = Screen.width - realWidth;
 			GUI.matrix = Matrix4x4.TRS(new Vector3(0.5f * realSpaceToComplete, 0, 0),
@@ -780,7 +780,7 @@ public class GUIMenu : MonoBehaviour {
 		{
 			GUI.matrix = Matrix4x4.identity;
 			GUI.Label(new Rect(0, 0, Screen.width, Screen.height), "", "background");
-			float realRatioh = ((float)Screen.height)/800f;
+			float realRatioh = Screen.height/800f;
 			float realWidth = 480.0f * realRatioh;
 			float realSpaceToComplete = Screen.width - realWidth;
 			GUI.matrix = Matrix4x4.TRS(new Vector3(0.5f * realSpaceToComplete, 0, 0),
@@ -814,7 +814,7 @@ public class GUIMenu : MonoBehaviour {
 	/// </summary>
 	private void OnTrialWait()
 	{
-		float ratioh = ((float)Screen.height)/800f;
+		float ratioh = Screen.height/800f;
 		GUI.matrix = Matrix4x4.identity;
 		GUI.Label(new Rect(0, 0, Screen.width, Screen.height), "", "background");
 		float realWidth = 480.0f * ratioh;

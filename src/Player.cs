@@ -396,7 +396,7 @@ public class Player : MonoBehaviour {
 					PlaySound(soundEngineStart);
 				}
 				state = State.RocketRun;
-				bonusHighlight = 1 * bonusHighlightDuration; 
+				bonusHighlight = bonusHighlightDuration; 
 
 				animation.Play ("rocket");
 				reactorTrailer.emit = true; 

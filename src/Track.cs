@@ -31,7 +31,7 @@ public class Track : MonoBehaviour {
 	{
 		generator = GetComponent<TrackGenerator>();
 		// Degrees per segment; 440 segments gives about 0.818.
-		segmentArc = 360.0f / (float)totalSegments;
+		segmentArc = 360.0f / totalSegments;
 
 		int size = visibleSegments * 4;
 		positions = new Vector3[size];
@@ -58,8 +58,8 @@ public class Track : MonoBehaviour {
 		for (int i = 0; i < positions.Length; i += 4)
 		{
 			int seg = i / 4;
-			float a1 = 2*Mathf.PI * ((float)seg / (float)totalSegments);
-			float a2 = 2*Mathf.PI * ((float)(seg+1) / (float)totalSegments);
+			float a1 = 2*Mathf.PI * ((float)seg / totalSegments);
+			float a2 = 2*Mathf.PI * ((float)(seg+1) / totalSegments);
 			float w1 = -width;
 			float w2 = width;
 			float x1 = -wheelRadius*Mathf.Cos(a1);
@@ -67,8 +67,8 @@ public class Track : MonoBehaviour {
 			float y1 = wheelRadius*Mathf.Sin(a1);
 			float y2 = wheelRadius*Mathf.Sin(a2);
 			// v steps by 1/16 per segment so the texture tiles every 16 segments.
-			float v1 = (float)seg / 16.0f;
-			float v2 = (float)(seg+1) / 16.0f;
+			float v1 = seg / 16.0f;
+			float v2 = (seg+1) / 16.0f;
 			
 			positions[i] 	 = new Vector3(w1,x1,y1);
 			positions[i+1] 	 = new Vector3(w2,x1,y1);
@@ -141,8 +141,8 @@ public class Track : MonoBehaviour {
 
 			// Calculate last new d and v values.
 			int newIndex = (visibleSegments-1)*4;	
-			float v1 = (float)nextSegmentIndex / 16.0f;
-			float v2 = (float)(nextSegmentIndex+1) / 16.0f;
+			float v1 = nextSegmentIndex / 16.0f;
+			float v2 = (nextSegmentIndex+1) / 16.0f;
 			float d = width;
 			Score++;
 			// Difficulty rises one level every 150 segments.

@@ -39,7 +39,7 @@ public class TrackBorder : MonoBehaviour
 
 		int vertsPerDivGroup = divCount + 1;
 		// The number of vertices of a single border
-		int divSize = (int) vertsPerDivGroup * (visibleSegments + 1);
+		int divSize = vertsPerDivGroup * (visibleSegments + 1);
 		// The number of vertices allocated for the mesh,
 		// for both the left and the right border
 		int n = 2 * divSize;
@@ -56,7 +56,7 @@ public class TrackBorder : MonoBehaviour
 		int i = 0;
 		for (i = 0; i < vertsPerDivGroup; ++i)
 		{
-			float t = (float) i / (float)(vertsPerDivGroup - 1);
+			float t = (float) i / (vertsPerDivGroup - 1);
 			// Goes from pi to 0, tracing a half circle of radius size, moved down by wheelRadius
 			// so it sits on the wheel's rim.
 			float f = Mathf.PI * (1 - t);
@@ -133,12 +133,12 @@ public class TrackBorder : MonoBehaviour
 				for (int p = div; p < div + vertsPerDivGroup - 1; ++p) {
 					// p already contains the border's offset, so adding i and q gives vertex
 					// indices within that border.
-					indices[k++] = (short) (i + p);
-					indices[k++] = (short) (q + p + 1);
-					indices[k++] = (short) (i + p + 1);
-					indices[k++] = (short) (i + p);
-					indices[k++] = (short) (q + p);
-					indices[k++] = (short) (q + p + 1);
+					indices[k++] = i + p;
+					indices[k++] = q + p + 1;
+					indices[k++] = i + p + 1;
+					indices[k++] = i + p;
+					indices[k++] = q + p;
+					indices[k++] = q + p + 1;
 				}
 			}
 		}
