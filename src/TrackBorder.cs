@@ -82,7 +82,7 @@ public class TrackBorder : MonoBehaviour
 		while (j < divSize)
 		{
 			// Work out the mesh loop index
-			int div = (j)/vertsPerDivGroup - 1;
+			int div = j/vertsPerDivGroup - 1;
 			// Determine the angle to tilt towards the centre by considering,
 			// the number of segments in the whole wheel
 			// and the number of segments it takes to get to the current track index.
@@ -92,7 +92,7 @@ public class TrackBorder : MonoBehaviour
 			Matrix4x4 m = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(theta, 0, 0), Vector3.one);
 
 			// Texture coordinate along the border
-			float uvvless = div/ texRepeat;
+			float v = div/ texRepeat;
 			// For all the sub divisions of the border...
 			for (i = 0; i < vertsPerDivGroup; ++i)
 			{
@@ -100,7 +100,7 @@ public class TrackBorder : MonoBehaviour
 				positions[j + i] = m.MultiplyPoint3x4(basePos[i]);
 				normals[j + i] = m.MultiplyVector(baseNorm[i]);
 				texcoords[j + i].x = baseUV[i].x;
-				texcoords[j + i].y = uvvless;
+				texcoords[j + i].y = v;
 
 				// Add a right border warp.
 				positions[j + i + divSize] = positions[j + i];
@@ -124,13 +124,13 @@ public class TrackBorder : MonoBehaviour
 		int k = 0;
 		// For both left and right borders.
 		for (j = 0; j < 2; ++j) {
-			int div = j * divSize;
+			int borderStart = j * divSize;
 			// Trace all the border hoops for the given border,
 			// left to right or right to left.
 			for (i = 0; i < divSize - vertsPerDivGroup; i += vertsPerDivGroup) {
 				// Trace out extra divisions for the border hoop
 				int q = i + vertsPerDivGroup;
-				for (int p = div; p < div + vertsPerDivGroup - 1; ++p) {
+				for (int p = borderStart; p < borderStart + vertsPerDivGroup - 1; ++p) {
 					// p already contains the border's offset, so adding i and q gives vertex
 					// indices within that border.
 					indices[k++] = i + p;

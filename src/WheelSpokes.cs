@@ -72,7 +72,7 @@ public class WheelSpokes : MonoBehaviour
 		{
 			// To arrange the spokes,
 			// set up a rotation transform for each dilated section
-			Matrix4x4 transform = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(-spokeArc * i, 0, 0), Vector3.one);
+			Matrix4x4 rotation = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(-spokeArc * i, 0, 0), Vector3.one);
 
 			// Define the loop region where spokes are placed
 			index = i * spokeSegmentCount;
@@ -81,8 +81,8 @@ public class WheelSpokes : MonoBehaviour
 			{
 				// Copies of spoke 0 are turned about x in steps of spokeArc: 15 degrees each with
 				// the defaults, covering 75 degrees for 6 spokes.
-				positions[index + j] = transform.MultiplyPoint3x4(positions[j]);
-				normals[index + j] = transform.MultiplyVector(normals[j]);
+				positions[index + j] = rotation.MultiplyPoint3x4(positions[j]);
+				normals[index + j] = rotation.MultiplyVector(normals[j]);
 				texcoords[index + j] = texcoords[j];
 			}
 		}
@@ -93,19 +93,19 @@ public class WheelSpokes : MonoBehaviour
 
 		int k = 0;
 		for (int i = 0; i < spokeCount; ++i){
-			int theSegmentCount = i * spokeSegmentCount;
+			int spokeStart = i * spokeSegmentCount;
 			for (int j = 0; j < segmentCount; ++j)
 			{
 				int s = 2 * j;
 				// The last segment links to the closing pair, closing the tube.
 				int t = 2 * (j + 1);
 
-				indices[k++] = theSegmentCount+s;
-				indices[k++] = theSegmentCount+t+1;
-				indices[k++] = theSegmentCount+s+1;
-				indices[k++] = theSegmentCount+s;
-				indices[k++] = theSegmentCount+t;
-				indices[k++] = theSegmentCount+t+1;
+				indices[k++] = spokeStart+s;
+				indices[k++] = spokeStart+t+1;
+				indices[k++] = spokeStart+s+1;
+				indices[k++] = spokeStart+s;
+				indices[k++] = spokeStart+t;
+				indices[k++] = spokeStart+t+1;
 			}
 		}
 		
