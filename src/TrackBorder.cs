@@ -1,8 +1,8 @@
 using UnityEngine;
 
-// Control the border of the track with two loops, left and right
-// autocuts for regeneration of mesh according to width and radius values
-// animation to turn mesh
+// Control the border of the track with two loops, left and right:
+// generation of the mesh according to the size and radius values,
+// and rotation of the object to turn it
 [RequireComponent(typeof (MeshRenderer))]
 [RequireComponent(typeof (MeshFilter))]
 public class TrackBorder : MonoBehaviour
@@ -13,21 +13,21 @@ public class TrackBorder : MonoBehaviour
 	Vector2[] texcoords;
 	int[] indices;
 
-	// Default values set up to the best guess up front
-	// characterize the modded asteroid village setting
-    public int   divCount        =     5;		// Subdivisions over half of the tunnel, left or right
-	// measured from robot surface, down to around the height of the panel hole
-	public float width           =14.119f;  	// From panel to (roughly) the height of the robot
-	public float wheelRadius     = 590.0f;  	// Vertical center of the wheel
+	// Default values, matched to the track
+	// and to the wheel it lies on
+    public int   divCount        =     5;		// Subdivisions over the half circle of a border's cross section
+	// not used by the mesh, which places the borders 15.544 units to each side
+	public float width           =14.119f;  	// Half the width of the track, as in Track
+	public float wheelRadius     = 590.0f;  	// Radius of the wheel
 	public int   totalSegments   = 110;  	// Number of divisions when cylindrically subdividing
     public int   visibleSegments =  16;		// To improve performance only have this total borders rendered.
 	public float size            =  1.6f;
 	public float texRepeat       =  4f;
 
-	// For appearance's sake, the offset of the background
-	// wheel image for each tick forward
+	// The angle after which the border pattern repeats,
+	// and the border's current rotation about x
 	float textureArc = 0;		// In degrees
-	float pitch = 0;			// Component of texture by degrees rotation.
+	float pitch = 0;			// In degrees
 
 	Transform trans;
 
@@ -70,7 +70,7 @@ public class TrackBorder : MonoBehaviour
 		// From these cylinder slices we make the whole loop,
 		// doing all the subdivisions,
 		// transformations and left and right deformations.
-		// (Two funnels left and right).
+		// (Two loops left and right).
 		
 		// Allocate space for the positions and normals
 		positions = new Vector3[n];
@@ -102,13 +102,13 @@ public class TrackBorder : MonoBehaviour
 				texcoords[j + i].x = baseUV[i].x;
 				texcoords[j + i].y = v;
 
-				// Add a right border warp.
+				// Copy it to the right border.
 				positions[j + i + divSize] = positions[j + i];
 				normals[j + i + divSize] = normals[j + i];
 				texcoords[j + i + divSize] = texcoords[j + i];
 				// Move the left and right apart,
-				// and push the ring chains wide,
-				// so the robot can "pass between" the chains.
+				// and push the border rings wide,
+				// so the hamster runs between the borders.
 				positions[j+i].x -= 15.544f;
 				// Both borders are moved 15.544 units to each side of centre.
 				positions[j+i + divSize].x += 15.544f;
@@ -160,15 +160,15 @@ public class TrackBorder : MonoBehaviour
 
 	// At game start up, get the trans form component link
 	// so we don't have to do multiple queries.
-	// Ensure the texture starts off at an angle of zero.
+	// Ensure the border starts off at an angle of zero.
 	void Start()
 	{
 		trans = transform;
 		pitch = 0;
 	}
 
-	// Set the texture pitch to make the border wheel image turn around
-	// as the robot ticks forwards, so it looks like the chain is actually moving
+	// Set the pitch to make the border turn around
+	// as the hamster runs forwards, so it looks like the border is actually moving
 	public void Advance(float angle) {
 		// Kept below one pattern repeat, so the rotation jumps back to a position that looks the
 		// same and does not grow without limit.
@@ -182,8 +182,8 @@ public class TrackBorder : MonoBehaviour
 		Awake ();
 	}
 	
-	// The refresh function that moves the chain image when the game asks for it,
-	// updating the texture angle in the sweet spot.
+	// The refresh function that turns the border each frame,
+	// applying the angle that Advance has set.
 	void Update()
 	{
 		// The whole object is turned about x, so the border rings appear to roll forward.

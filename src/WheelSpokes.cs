@@ -1,8 +1,8 @@
 using UnityEngine;
 
-// Generate a configurable wheel ring on construction.
-// Defaults are set for the asteroid village discussed
-// in the game design document.
+// Generate the configurable spokes of the wheel on construction.
+// Defaults are set to match the wheel
+// and the track that lies on it.
 [RequireComponent(typeof (MeshRenderer))]
 [RequireComponent(typeof (MeshFilter))]
 public class WheelSpokes : MonoBehaviour
@@ -16,12 +16,12 @@ public class WheelSpokes : MonoBehaviour
 	// Spoke display angle in degrees
 	public float spokeArc           = 15.0f;
 	public float wheelWidth         = 15.469001f;
-	public int   segmentCount       = 6;		// Number of segments in the sprocket hoop
-	public int   spokeCount         = 6;		// Total number of spokes around the hoop, dilated by the texture.
+	public int   segmentCount       = 6;		// Number of segments around each spoke
+	public int   spokeCount         = 6;		// Total number of spokes, spokeArc degrees apart.
 	public float width              = 1.4f;
 	public float length             = 589.75f;
 
-	// Generate the mesh for the sprocket hoop
+	// Generate the mesh for the spokes
 	void Awake()
 	{
 		int spokeSegmentCount = (segmentCount + 1) * 2;
@@ -33,10 +33,10 @@ public class WheelSpokes : MonoBehaviour
 		texcoords = new Vector2[n];
 
 		int index = 0;
-		// Define a single axle ring
-		for (int i = 0; i <= segmentCount; ++i) { // For each hoop position, the first repeated at the end.
-			// Find (x, y, z) = (cos(d), 0, 3 sin(d)) used to define an ellipse around the hoop of a certain radius
-			// for each position along the hoop.
+		// Define a single spoke
+		for (int i = 0; i <= segmentCount; ++i) { // For each position around the spoke, the first repeated at the end.
+			// Find (x, y, z) = (cos(d), 0, 3 sin(d)) used to define an ellipse around the spoke of a certain radius
+			// for each position around the spoke.
 			float delta = (float) i / segmentCount;
 			float f = 2.0f * Mathf.PI * delta;
 			// The texture x runs from 0 to 2 across the ring, so it wraps twice around each spoke.
@@ -44,7 +44,7 @@ public class WheelSpokes : MonoBehaviour
 				
 			// We define two vertices for each position to create a strip loop with a certain
 			// length in the y, or normal direction.
-			// For each of the two hoop vertices, store the position, normal and texture coordinate for the texture alignment.
+			// For each of the two spoke vertices, store the position, normal and texture coordinate for the texture alignment.
 			normals[index] = new Vector3(Mathf.Cos(f), 0, 3.0f * Mathf.Sin(f));
 			normals[index].Normalize();
 				
@@ -54,7 +54,7 @@ public class WheelSpokes : MonoBehaviour
 			texcoords[index].x = delta;
 			texcoords[index].y = 0;
 
-			// Copy the details of the hoop vertex for the second vertex on the hoop.
+			// Copy the details of the first vertex for the second vertex of the pair.
 			normals[index + 1] = normals[index];
 			texcoords[index + 1].x = delta;
 			texcoords[index + 1].y = 8;
@@ -63,15 +63,15 @@ public class WheelSpokes : MonoBehaviour
 			// reaching toward the wheel's centre.
 			positions[index + 1].y = -length;
 
-			// Increment the allocation index by two verties.
+			// Increment the allocation index by two vertices.
 			index += 2;
 		}
 
-		// Dilate the hoop length to generate the spokeCount number of spokes around the chain
+		// Copy the first spoke to generate the spokeCount number of spokes around the wheel
 		for (int i = 1; i < spokeCount; ++i)
 		{
 			// To arrange the spokes,
-			// set up a rotation transform for each dilated section
+			// set up a rotation transform for each copy
 			Matrix4x4 rotation = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(-spokeArc * i, 0, 0), Vector3.one);
 
 			// Define the loop region where spokes are placed
@@ -87,8 +87,8 @@ public class WheelSpokes : MonoBehaviour
 			}
 		}
 
-		// Wind a triangle loop around the sprocket hoop
-		// to connect the spokes together giving solidity.
+		// Wind a triangle loop around each spoke
+		// to close it into a tube, giving solidity.
 		indices = new int[segmentCount * 2 * 3 * spokeCount];
 
 		int k = 0;
@@ -126,7 +126,7 @@ public class WheelSpokes : MonoBehaviour
 	public void Reset() {
 		// Unlike TrackBorder, this also resets the rotation.
 		Awake ();
-		// Texture should start off unrotated.
+		// The spokes should start off unrotated.
 		pitch = 0;
 	}
 
@@ -134,13 +134,13 @@ public class WheelSpokes : MonoBehaviour
 
 	// Cache the trans form object at the beginning of the game
 	// for improved performance.
-	// Ensure the texture starts off with a zero degree rotation.
+	// Ensure the spokes start off with a zero degree rotation.
 	void Start() {
 		trans = transform;
 		pitch = 0;
 	}
 	
-	// Move the mesh around the sprocket hoop a set amount
+	// Turn the spokes a set amount
 	// for every tick of the game to suggest forwards motion.
 	public void Advance(float amount) {
 		// Kept below one spoke spacing; every spoke looks alike, so the jump back is not visible.
@@ -150,7 +150,7 @@ public class WheelSpokes : MonoBehaviour
 	float pitch = 0;
 	// Depending on the rotation amount that has been set
 	// during every update, rotate the wheel to suggest movement
-	// when robot is moving forwards.
+	// when the hamster is moving forwards.
 	void Update()
 	{
 		trans.rotation = Quaternion.Euler(new Vector3(pitch, 0, 0));
