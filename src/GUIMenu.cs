@@ -118,7 +118,7 @@ public class GUIMenu : MonoBehaviour {
 	public GUISkin ingameSkin;
 
 	/// <summary>
-	/// The top HU.
+	/// The top HUD.
 	/// </summary>
 	public Texture2D topHUD;
 
@@ -148,7 +148,7 @@ public class GUIMenu : MonoBehaviour {
 	public GameObject trackObject;
 
 	/// <summary>
-	/// The top HU d_ style.
+	/// The top HUD style.
 	/// </summary>
 	private GUIStyle topHUDStyle;
 
@@ -386,7 +386,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Raises the GU i event.
+	/// Draws the GUI of the current screen.
 	/// </summary>
 	private void OnGUI()
 	{
@@ -480,7 +480,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the main menu.
+	/// Draws the main menu.
 	/// </summary>
 	private void OnMainMenu()
 	{
@@ -510,7 +510,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the help.
+	/// Draws the help.
 	/// </summary>
 	private void OnHelp()
 	{
@@ -526,7 +526,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Raises the more event.
+	/// Draws the more screen.
 	/// </summary>
 	private void OnMore()
 	{
@@ -540,7 +540,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the high scores.
+	/// Draws the high scores.
 	/// </summary>
 	private void OnHighScores()
 	{
@@ -567,7 +567,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the settings.
+	/// Draws the settings.
 	/// </summary>
 	private void OnSettings()
 	{
@@ -662,7 +662,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the reset.
+	/// Draws the reset confirmation.
 	/// </summary>
 	private void OnConfirmReset()
 	{
@@ -693,7 +693,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the in game.
+	/// Draws the in game screen.
 	/// </summary>
 	private void OnInGame()
 	{
@@ -810,7 +810,7 @@ public class GUIMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Ons the trial wait.
+	/// Draws the trial wait.
 	/// </summary>
 	private void OnTrialWait()
 	{

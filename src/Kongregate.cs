@@ -6,7 +6,7 @@ using UnityEngine;
 public class Kongregate : MonoBehaviour {
 
 	/// <summary>
-	/// The is loaded.
+	/// Whether the API is loaded.
 	/// </summary>
 	public bool isLoaded;
 

@@ -101,7 +101,7 @@ public class TrackGenerator : MonoBehaviour
 	int lastSpeedUp = 1000;
 	int lastSpeedDown = 1000;
 
-	// We start solid, because we're clever and not ridiculous.
+	// We start solid, so the run does not open on a hole.
 	bool incomingSolid = true;
 	// We start off not being in a rocket batch
 	bool inRocketBatch = false;
