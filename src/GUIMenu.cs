@@ -706,7 +706,6 @@ public class GUIMenu : MonoBehaviour {
 		// The in-game bar scales by width on both axes, so the 480-wide top bar always spans the
 		// full screen width.
 		float ratiow = Screen.width/480f;
-		float ratioh = Screen.height/800f;
 		float offsetx = 0;
 		float offsety = 0;
 

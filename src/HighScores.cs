@@ -97,8 +97,8 @@ public static class HighScores
     {
         for (int i = 0; i < highScore.Length; ++i)
         {
-            PlayerPrefs.SetString("HIGHSCORE_NAME_" + (i).ToString(), highScore[i].Key);
-            PlayerPrefs.SetInt("HIGHSCORE_VALUE_" + (i).ToString(), highScore[i].Value);
+            PlayerPrefs.SetString("HIGHSCORE_NAME_" + i, highScore[i].Key);
+            PlayerPrefs.SetInt("HIGHSCORE_VALUE_" + i, highScore[i].Value);
         }
     }
 
@@ -110,8 +110,8 @@ public static class HighScores
     {
         for (int i = 0; i < highScore.Length; ++i)
         {
-            string keyName = "HIGHSCORE_NAME_" + (i).ToString();
-            string keyValue = "HIGHSCORE_VALUE_" + (i).ToString();
+            string keyName = "HIGHSCORE_NAME_" + i;
+            string keyValue = "HIGHSCORE_VALUE_" + i;
             if (!(PlayerPrefs.HasKey(keyName) && PlayerPrefs.HasKey(keyValue)))
             {
                 // Entries already read are thrown away, so a partly saved table never mixes with
@@ -119,9 +119,7 @@ public static class HighScores
                 Reset();
                 break; // break and reset if some info is missing 
             }
-            string tmpName = PlayerPrefs.GetString(keyName);
-            int tmpValue = PlayerPrefs.GetInt(keyValue);
-            highScore[i] = new NameScorePair(tmpName, tmpValue);
+            highScore[i] = new NameScorePair(PlayerPrefs.GetString(keyName), PlayerPrefs.GetInt(keyValue));
         }
     }
 

@@ -4,10 +4,6 @@ using UnityEngine;
 /// Obstacle or pickup placed on the wheel rim, positioned by the pitch angle around the wheel axis.
 /// </summary>
 public class Item : MonoBehaviour {
-	private const int visibleSegments = 50;
-	private const int nbSegment = 440;
-	private const float width = 14.119f;
-	private const float visibleArc = 40.909092f;
 	/// <summary>
 	/// segmentArc is 360/440 degrees, matching one track segment.
 	/// </summary>

@@ -132,12 +132,12 @@ public class Player : MonoBehaviour {
 		if (!isPlaying)
 		{
 			// Clearing this means a button held from a menu click cannot start a jump.
-			hasReleasedButtonSinceLastJump = false; // If player clicked on a Restart button, it doesn't make the hamster jump because of that. 
+			hasReleasedButtonSinceLastJump = false;
 			return;
 		}
 
 		// Get inputs (keyboard or multiple touch).
-		bool jump = false;
+		bool jump;
 
 		ctrlAcceleration.x = Input.GetAxis("Horizontal");
 		// Any touch counts as the jump button.

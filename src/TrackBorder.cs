@@ -53,7 +53,7 @@ public class TrackBorder : MonoBehaviour
 		// No need for a second set of texture coordinates
 		Vector2[] baseUV = new Vector2[vertsPerDivGroup];
 
-		int i = 0;
+		int i;
 		for (i = 0; i < vertsPerDivGroup; ++i)
 		{
 			float t = (float) i / (vertsPerDivGroup - 1);
